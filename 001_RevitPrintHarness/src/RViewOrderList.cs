@@ -440,7 +440,7 @@ namespace Revit.PrintHarness
             var revitSourcePath = app_UI.ActiveUIDocument.Document.PathName;
             var printPort = 35011;
             var CurrentProcess = System.Diagnostics.Process.GetCurrentProcess();
-            var MainWindowTitle = CurrentProcess.MainWindowTitle;
+            var MainWindowTitle = CurrentProcess.MainWindowTitle + "";
             int iBracket = MainWindowTitle.IndexOf(" - [");
             // Product name is the window title before the first " - [", or the whole title with
             // trailing spaces trimmed when that marker is absent. For example, "Foo 1 - [Bar.rvt]"
