@@ -23,7 +23,9 @@ namespace Revit.PrintHarness
         private readonly PrintHarnessForm m_form;
         private readonly string m_printerName;
         private Process m_host;
+        private const int ServerStopTimeout = 5000;
         private IntPtr m_pipe;
+        private Thread m_server;
         private volatile bool m_closed;
         /// <summary>
         /// After a fatal error no view is handed out any more.
@@ -32,7 +34,8 @@ namespace Revit.PrintHarness
         private List<int> m_jobsBeforePrint = new List<int>();
 
         /// <summary>
-        /// isExportMessage is true when a failure has already been shown to the user.
+        /// Reads the print list and opens its log beside it. isExportMessage tells whether a
+        /// failure here has already been shown; none is.
         /// </summary>
         public PHController(string printListPath, out bool isExportMessage)
         {
@@ -42,14 +45,6 @@ namespace Revit.PrintHarness
             m_logger = new PrintHarnessTraceListener(Path.ChangeExtension(printListPath, ".log"));
             Trace.Listeners.Add(m_logger);
             Trace.WriteLine(m_printList.RevitSourcePath, LogCategory.Info);
-
-            isExportMessage = true;
-            if (!ControllerHelper.CheckInitialProjectFileExist() || !ControllerHelper.CheckProjectFileExist(m_printList.RevitSourcePath))
-            {
-                throw new InvalidOperationException("Printing cannot start.");
-            }
-            isExportMessage = false;
-
             m_printerName = PrintUtility.GetDefaultPrinterName();
             m_form = new PrintHarnessForm(m_viewMgr, this);
         }
@@ -60,10 +55,17 @@ namespace Revit.PrintHarness
         }
 
         /// <summary>
-        /// Runs until the status window closes.
+        /// Runs until the status window closes, once the initial journal file and the project
+        /// file are found.
         /// </summary>
         public void Start()
         {
+            if (!ControllerHelper.CheckInitialProjectFileExist() || !ControllerHelper.CheckProjectFileExist(m_printList.RevitSourcePath))
+            {
+                Trace.WriteLine(PrintHarnessTraceListener.EndLine);
+                return;
+            }
+
             StartPipeServer();
             StartHost();
             Application.Run(m_form);
@@ -79,16 +81,26 @@ namespace Revit.PrintHarness
             {
                 EndHost();
             }
-            PipeHelper.CloseServer(m_pipe);
+            try
+            {
+                // A connection wakes the pipe thread, which then closes the pipe.
+                PipeHelper.CloseClient(PipeHelper.ClientConnect(PHPipeInfo.PHPipeName));
+                m_server.Join(ServerStopTimeout);
+            }
+            catch (Exception)
+            {
+            }
             Trace.WriteLine(PrintHarnessTraceListener.EndLine);
+            Trace.Listeners.Remove(m_logger);
+            m_logger.Close();
         }
 
         internal void StartPipeServer()
         {
             m_pipe = PipeHelper.CreateServer(PHPipeInfo.PHPipeName);
-            Thread server = new Thread(Serve);
-            server.IsBackground = true;
-            server.Start();
+            m_server = new Thread(Serve);
+            m_server.IsBackground = true;
+            m_server.Start();
         }
 
         private void StartHost()
@@ -120,11 +132,14 @@ namespace Revit.PrintHarness
         /// </summary>
         private void Serve()
         {
-            while (!m_closed)
+            while (true)
             {
                 try
                 {
                     PipeHelper.WaitForClient(m_pipe);
+                    if (m_closed)
+                        break;
+
                     string message = PipeHelper.ReadData(m_pipe);
                     bool noWait = message.EndsWith(PHPipeInfo.NoWaitMsgBackID);
                     if (noWait)
@@ -141,15 +156,13 @@ namespace Revit.PrintHarness
                 }
                 catch (Exception e)
                 {
-                    if (m_closed)
-                        return;
-
                     // A broken exchange leaves the pipe unusable, so it is made anew.
                     Trace.WriteLine(e.Message, LogCategory.Error);
                     PipeHelper.CloseServer(m_pipe);
                     m_pipe = PipeHelper.CreateServer(PHPipeInfo.PHPipeName);
                 }
             }
+            PipeHelper.CloseServer(m_pipe);
         }
 
         private string HandleMessage(string message)
@@ -201,9 +214,13 @@ namespace Revit.PrintHarness
                     if (m_stopped)
                         break;
                     if (m_viewMgr.HasUnprinted())
+                    {
                         StartHost();
-                    else
-                        m_form.UpdateFormInfo(m_viewMgr.GetErrorViews().Count == 0 ? PHMsgPanelResource.PrintFinished : PHMsgPanelResource.PrintFinishedWithError);
+                        break;
+                    }
+                    string finished = m_viewMgr.GetErrorViews().Count == 0 ? PHMsgPanelResource.PrintFinished : PHMsgPanelResource.PrintFinishedWithError;
+                    Trace.WriteLine(finished, LogCategory.Info);
+                    m_form.UpdateFormInfo(finished);
                     break;
                 case PostMessage.SetFatalError:
                     Stop(parts[1]);
