@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Revit.PrintHarness.HistoricalSelection;
+using Revit.PrintHarness.PHUtility;
+using Xunit;
+
+namespace Revit.PrintHarness.Tests
+{
+    public class PHUtilityTests
+    {
+        [Fact]
+        public void PipeClientExchangesOneMessageAndOneReplyAConnection()
+        {
+            List<string> received = new List<string>();
+            Queue<string> replies = new Queue<string>(new[] { "/projects/tower.xml", PHPipeInfo.EmptyStringGUID, "ok", "ok" });
+            IntPtr server = PipeHelper.CreateServer(PHPipeInfo.PHPipeName);
+            Thread serving = new Thread(delegate()
+            {
+                while (replies.Count > 0)
+                {
+                    PipeHelper.WaitForClient(server);
+                    received.Add(PipeHelper.ReadData(server));
+                    PipeHelper.WriteData(server, replies.Dequeue());
+                    PipeHelper.Disconnect(server);
+                }
+            });
+            serving.Start();
+            try
+            {
+                PipeClient client = new PipeClient();
+                Assert.Equal("/projects/tower.xml", client.GetRevitProjectFileFromPHL());
+                Assert.Null(client.GetNextViewFromPHL());
+                client.PostJobError("line 1" + Environment.NewLine + "line 2");
+                client.PostFatalErrorInfor("fatal");
+                Assert.True(serving.Join(10000));
+            }
+            finally
+            {
+                PipeHelper.CloseServer(server);
+            }
+
+            Assert.Equal(new[]
+            {
+                "PrintJobFileName",
+                "NextView",
+                "SetJobError" + PHPipeInfo.SeparatorGUID + "line 1" + Environment.NewLine + "line 2",
+                "SetFatalError" + PHPipeInfo.SeparatorGUID + "fatal" + PHPipeInfo.NoWaitMsgBackID,
+            }, received);
+        }
+
+        [Fact]
+        public void PrintListSavedByTheAddInIsReadBackByTheController()
+        {
+            string folder = TestSupport.NewFolder();
+            List<ViewInfo> views = new List<ViewInfo> { new ViewInfo("Floor Plans - Level 2", "FloorPlan", 0, "b"), new ViewInfo("A101 - Plans", "DrawingSheet", 1, "a") };
+            Storage saved = Storage.New(folder, new PrintHarnessList("Host", "/opt/host", "/projects/tower.xml", "info", "Host 1", "1", "1.0", views, 35011));
+            saved.Save();
+
+            Assert.NotEqual(saved.XMLFilePath, Storage.New(folder, saved.PrintHarnessList).XMLFilePath);
+            PrintHarnessList read = Storage.Load(saved.XMLFilePath).PrintHarnessList;
+            Assert.Equal("/opt/host", read.FileVersion);
+            Assert.Equal("/projects/tower.xml", read.RevitSourcePath);
+            Assert.Equal(new[] { "Floor Plans - Level 2:b:0", "A101 - Plans:a:1" }, read.Views.Select(view => view.Name + ":" + view.UniqueId + ":" + view.Order));
+        }
+
+        [Fact]
+        public void SelectionHistoryKeepsTheHundredMostRecentDocumentsFirst()
+        {
+            File.Delete(PHAppInfo.HistSelectionDataFullName);
+            HistoricalSelectionInfo history = HistoricalSelectionInfo.GetHistoricalSelection();
+            for (int i = 0; i < 102; i++)
+            {
+                history.InsertFront(new DocSelectionInfo("doc" + i, new List<SelectedViewInfo> { new SelectedViewInfo("view" + i, null) }));
+            }
+            history.InsertFront(new DocSelectionInfo("doc50", new List<SelectedViewInfo> { new SelectedViewInfo("again", "Floor Plans") }));
+            Assert.True(history.Save());
+
+            List<DocSelectionInfo> read = HistoricalSelectionInfo.GetHistoricalSelection().HistoricalDocuments;
+            File.Delete(PHAppInfo.HistSelectionDataFullName);
+            Assert.Equal(100, read.Count);
+            Assert.Equal(new[] { "doc50", "doc101", "doc100" }, read.Take(3).Select(doc => doc.DocProjectInfoId));
+            Assert.Equal("doc2", read.Last().DocProjectInfoId);
+            Assert.Equal("again", read[0].SelectedViews.Single().ViewId);
+            Assert.Equal("Floor Plans", read[0].SelectedViews.Single().Tag);
+        }
+
+        [Fact]
+        public void CompareMatchesADialogTextWithATemplateWhosePlaceholdersStandForAnyText()
+        {
+            string driverIncompatible = new LocalizationUtilities().DriverIncompatible;
+            Assert.True(LocalizationUtilities.Compare(driverIncompatible, "PDF: The printer driver is incompatible with the current print settings."));
+            Assert.True(LocalizationUtilities.Compare("Sheet {0} of %1 (%s)", "Sheet 2 of 7 (A1)"));
+            Assert.False(LocalizationUtilities.Compare(driverIncompatible, "PDF: The print job was cancelled."));
+            Assert.False(LocalizationUtilities.Compare("Sheet %d.", "Sheet 2!"));
+        }
+    }
+}
