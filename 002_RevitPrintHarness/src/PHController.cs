@@ -17,13 +17,13 @@ namespace Revit.PrintHarness
     /// </summary>
     public class PHController
     {
+        private const int ServerStopTimeout = 5000;
         private readonly PrintHarnessList m_printList;
         private readonly ViewDataMgr m_viewMgr;
         private readonly PrintHarnessTraceListener m_logger;
         private readonly PrintHarnessForm m_form;
         private readonly string m_printerName;
         private Process m_host;
-        private const int ServerStopTimeout = 5000;
         private IntPtr m_pipe;
         private Thread m_server;
         private volatile bool m_closed;
