@@ -131,6 +131,7 @@ namespace Revit.PrintHarness.Tests
 
             PrintHarnessList read = Storage.Load(printList.XMLFilePath).PrintHarnessList;
             Assert.Equal(Path.GetTempPath(), Path.GetDirectoryName(printList.XMLFilePath) + Path.DirectorySeparatorChar);
+            Assert.NotEqual(printList.XMLFilePath, Storage.New(Path.GetTempPath(), read).XMLFilePath);
             Assert.Equal(TestSupport.SampleProject, read.RevitSourcePath);
             Assert.Equal(Process.GetCurrentProcess().MainModule.FileName, read.FileVersion);
             Assert.Equal(new[] { SheetA101 + ":0", LevelOne + ":1", LevelTwo + ":2" }, read.Views.Select(view => view.Name + ":" + view.Order));

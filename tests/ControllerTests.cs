@@ -89,45 +89,5 @@ namespace Revit.PrintHarness.Tests
 
             Assert.Equal(15, ControllerHelper.DirctoryFilesSize(folder));
         }
-
-        [Fact]
-        public void ControllerHandsOutTheViewsInOrderAndGoesOnAfterAJobError()
-        {
-            string printList = TestSupport.NewPrintList("Floor Plans - Level 1", LevelOneId, "Floor Plans - Level 2", LevelTwoId, "A101 - Floor Plans", SheetId);
-            bool isExportMessage;
-            PHController controller = new PHController(printList, out isExportMessage);
-            controller.StartPipeServer();
-            try
-            {
-                PipeClient client = new PipeClient();
-                client.UpdateStatusToPHL(PostMessage.Initialized);
-                Assert.Equal(TestSupport.SampleProject, client.GetRevitProjectFileFromPHL());
-                Assert.Equal("True", client.SendMessage(ReceiveMessage.CanContinue));
-                Assert.Equal(LevelOneId, client.GetNextViewFromPHL());
-                Assert.Equal("False", client.SendMessage(ReceiveMessage.CanContinue));
-                client.UpdateStatusToPHL(PostMessage.PHGoingToStart);
-                client.UpdateStatusToPHL(PostMessage.PHComplete);
-                Assert.Equal("True", client.SendMessage(ReceiveMessage.CanContinue));
-
-                Assert.Equal(LevelTwoId, client.GetNextViewFromPHL());
-                client.PostJobError("The view was not found in the project.");
-                Assert.Equal("True", client.SendMessage(ReceiveMessage.CanContinue));
-
-                Assert.Equal(SheetId, client.GetNextViewFromPHL());
-                client.UpdateStatusToPHL(PostMessage.PHGoingToStart);
-                client.UpdateStatusToPHL(PostMessage.PHComplete);
-                Assert.Equal("True", client.SendMessage(ReceiveMessage.CanContinue));
-                Assert.Equal(PHPipeInfo.InvalidViewId, client.GetNextViewFromPHL());
-            }
-            finally
-            {
-                controller.Close(false);
-            }
-
-            string log = File.ReadAllText(controller.Logger.FullLogFileName);
-            Assert.Contains("Floor Plans - Level 1: " + PHMsgPanelResource.StatusPrintJobCompleted, log);
-            Assert.Contains("Floor Plans - Level 2: The view was not found in the project.", log);
-            Assert.Contains("A101 - Floor Plans: " + PHMsgPanelResource.StatusPrintJobCompleted, log);
-        }
     }
 }

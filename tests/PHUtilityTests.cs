@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using Revit.PrintHarness.HistoricalSelection;
@@ -52,24 +51,8 @@ namespace Revit.PrintHarness.Tests
         }
 
         [Fact]
-        public void PrintListSavedByTheAddInIsReadBackByTheController()
-        {
-            string folder = TestSupport.NewFolder();
-            List<ViewInfo> views = new List<ViewInfo> { new ViewInfo("Floor Plans - Level 2", "FloorPlan", 0, "b"), new ViewInfo("A101 - Plans", "DrawingSheet", 1, "a") };
-            Storage saved = Storage.New(folder, new PrintHarnessList("Host", "/opt/host", "/projects/tower.xml", "info", "Host 1", "1", "1.0", views, 35011));
-            saved.Save();
-
-            Assert.NotEqual(saved.XMLFilePath, Storage.New(folder, saved.PrintHarnessList).XMLFilePath);
-            PrintHarnessList read = Storage.Load(saved.XMLFilePath).PrintHarnessList;
-            Assert.Equal("/opt/host", read.FileVersion);
-            Assert.Equal("/projects/tower.xml", read.RevitSourcePath);
-            Assert.Equal(new[] { "Floor Plans - Level 2:b:0", "A101 - Plans:a:1" }, read.Views.Select(view => view.Name + ":" + view.UniqueId + ":" + view.Order));
-        }
-
-        [Fact]
         public void SelectionHistoryKeepsTheHundredMostRecentDocumentsFirst()
         {
-            File.Delete(PHAppInfo.HistSelectionDataFullName);
             HistoricalSelectionInfo history = HistoricalSelectionInfo.GetHistoricalSelection();
             for (int i = 0; i < 102; i++)
             {
@@ -79,7 +62,6 @@ namespace Revit.PrintHarness.Tests
             Assert.True(history.Save());
 
             List<DocSelectionInfo> read = HistoricalSelectionInfo.GetHistoricalSelection().HistoricalDocuments;
-            File.Delete(PHAppInfo.HistSelectionDataFullName);
             Assert.Equal(100, read.Count);
             Assert.Equal(new[] { "doc50", "doc101", "doc100" }, read.Take(3).Select(doc => doc.DocProjectInfoId));
             Assert.Equal("doc2", read.Last().DocProjectInfoId);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Autodesk.Revit.UI;
 using Revit.PrintHarness.PHUtility;
@@ -14,6 +15,16 @@ namespace Revit.PrintHarness.Tests
     internal static class TestSupport
     {
         public static readonly string SampleProject = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SampleProject.xml");
+
+        /// <summary>
+        /// Runs before the first test: the selection history is kept in an application-data
+        /// folder of the test run's own, so the user's is never touched.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void UseOwnApplicationData()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", NewFolder());
+        }
 
         public static string NewFolder()
         {
@@ -95,5 +106,16 @@ namespace Revit.PrintHarness.Tests
                     yield return found;
             }
         }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>
+    /// Marks a method the runtime calls when the test assembly is loaded.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
     }
 }
