@@ -55,6 +55,21 @@ namespace Revit.PrintHarness.PHUtility
     {
         private const int JOB_CONTROL_CANCEL = 1;
         private const uint TH32CS_SNAPPROCESS = 0x2;
+        private const int IPP_JSTATE_PENDING = 3;
+
+        /// <summary>
+        /// The spooler bits for each IPP job state from pending on: a pending job has none, so it
+        /// counts as still printing.
+        /// </summary>
+        private static readonly PrintJobStatus[] IppJobStatus = { 0, PrintJobStatus.Paused, PrintJobStatus.Printing, PrintJobStatus.Error, PrintJobStatus.Deleted, PrintJobStatus.Error, PrintJobStatus.Printed };
+
+        /// <summary>
+        /// Where the spooler API is missing, CUPS is the print spooler.
+        /// </summary>
+        private static bool HasSpoolerApi
+        {
+            get { return Environment.OSVersion.Platform == PlatformID.Win32NT; }
+        }
 
         public static string GetDefaultPrinterName()
         {
@@ -96,6 +111,9 @@ namespace Revit.PrintHarness.PHUtility
 
         public static List<JOB_INFO_1> EnumJobsFromPrinter(string printerName)
         {
+            if (!HasSpoolerApi)
+                return EnumCupsJobs(printerName);
+
             List<JOB_INFO_1> jobs = new List<JOB_INFO_1>();
             IntPtr printer = OpenPrinterHandle(printerName);
             try
@@ -129,6 +147,13 @@ namespace Revit.PrintHarness.PHUtility
 
         public static void CancelPrintJob(string printerName, int jobId)
         {
+            if (!HasSpoolerApi)
+            {
+                if (cupsCancelJob(printerName, jobId) == 0)
+                    throw CupsError();
+                return;
+            }
+
             IntPtr printer = OpenPrinterHandle(printerName);
             try
             {
@@ -139,6 +164,35 @@ namespace Revit.PrintHarness.PHUtility
             {
                 ClosePrinter(printer);
             }
+        }
+
+        /// <summary>
+        /// The printer's jobs of all users, finished ones included.
+        /// </summary>
+        private static List<JOB_INFO_1> EnumCupsJobs(string printerName)
+        {
+            IntPtr cupsJobs;
+            int count = cupsGetJobs(out cupsJobs, printerName, 0, -1);
+            if (count < 0)
+                throw CupsError();
+
+            List<JOB_INFO_1> jobs = new List<JOB_INFO_1>();
+            int size = Marshal.SizeOf(typeof(cups_job_t));
+            for (int i = 0; i < count; i++)
+            {
+                cups_job_t cupsJob = (cups_job_t)Marshal.PtrToStructure(new IntPtr(cupsJobs.ToInt64() + i * size), typeof(cups_job_t));
+                JOB_INFO_1 job = new JOB_INFO_1();
+                job.JobId = cupsJob.id;
+                job.Status = (int)IppJobStatus[cupsJob.state - IPP_JSTATE_PENDING];
+                jobs.Add(job);
+            }
+            cupsFreeJobs(count, cupsJobs);
+            return jobs;
+        }
+
+        private static Exception CupsError()
+        {
+            return new InvalidOperationException(Marshal.PtrToStringAnsi(cupsLastErrorString()));
         }
 
         private static IntPtr OpenPrinterHandle(string printerName)
@@ -165,6 +219,22 @@ namespace Revit.PrintHarness.PHUtility
             public string szExeFile;
         }
 
+        [StructLayout(LayoutKind.Sequential)]
+        private struct cups_job_t
+        {
+            public int id;
+            public IntPtr dest;
+            public IntPtr title;
+            public IntPtr user;
+            public IntPtr format;
+            public int state;
+            public int size;
+            public int priority;
+            public IntPtr completed_time;
+            public IntPtr creation_time;
+            public IntPtr processing_time;
+        }
+
         [DllImport("kernel32.dll", SetLastError = true)]
         private static extern IntPtr CreateToolhelp32Snapshot(uint flags, uint processId);
 
@@ -188,5 +258,17 @@ namespace Revit.PrintHarness.PHUtility
 
         [DllImport("winspool.drv", CharSet = CharSet.Unicode, SetLastError = true, EntryPoint = "SetJobW")]
         private static extern bool SetJob(IntPtr printer, int jobId, int level, IntPtr job, int command);
+
+        [DllImport("libcups.so.2")]
+        private static extern int cupsGetJobs(out IntPtr jobs, string name, int myJobs, int whichJobs);
+
+        [DllImport("libcups.so.2")]
+        private static extern void cupsFreeJobs(int count, IntPtr jobs);
+
+        [DllImport("libcups.so.2")]
+        private static extern int cupsCancelJob(string name, int jobId);
+
+        [DllImport("libcups.so.2")]
+        private static extern IntPtr cupsLastErrorString();
     }
 }

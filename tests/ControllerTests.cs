@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Revit.PrintHarness.PHUtility;
 using Xunit;
 
@@ -72,9 +74,26 @@ namespace Revit.PrintHarness.Tests
 
             views.CurrentViewStatus = ItemStatus.InSpool;
             views.CurrentViewJobId = -1;
-            // Where the spooler cannot be reached, the lookup throws after the status is set.
-            Record.Exception(() => ControllerHelper.UpdatePrintJobStatus("PDF", views));
+            ControllerHelper.UpdatePrintJobStatus("PDF", views);
             Assert.Equal(ItemStatus.PrintJobCompleted, views.CurrentViewStatus);
+        }
+
+        [Fact]
+        public void UpdatePrintJobStatusReportsAHeldJobAsPausedAndACanceledOneAsDeleted()
+        {
+            string file = Path.Combine(TestSupport.NewFolder(), "page.txt");
+            File.WriteAllText(file, "page");
+            Process lp = Process.Start(new ProcessStartInfo("lp", "-d PDF -H hold \"" + file + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+            ViewDataMgr views = new ViewDataMgr(new List<ViewInfo> { new ViewInfo("A", "FloorPlan", 0, "a") });
+            views.NextView();
+            views.CurrentViewJobId = int.Parse(Regex.Match(lp.StandardOutput.ReadToEnd(), @"PDF-(\d+)").Groups[1].Value);
+            views.CurrentViewStatus = ItemStatus.InSpool;
+            ControllerHelper.UpdatePrintJobStatus("PDF", views);
+            Assert.Equal(ItemStatus.Paused, views.CurrentViewStatus);
+
+            PrintUtility.CancelPrintJob("PDF", views.CurrentViewJobId);
+            ControllerHelper.UpdatePrintJobStatus("PDF", views);
+            Assert.Equal(ItemStatus.Deleted, views.CurrentViewStatus);
         }
 
         [Fact]
