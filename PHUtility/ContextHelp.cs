@@ -16,12 +16,23 @@ namespace Revit.PrintHarness.PHUtility
             try
             {
                 string folder = Path.GetDirectoryName(typeof(ContextHelp).Assembly.Location);
-                Process.Start(new Uri(Path.GetFullPath(Path.Combine(folder, HelpFileName))).AbsoluteUri + "#" + topicId);
+                Open(new Uri(Path.GetFullPath(Path.Combine(folder, HelpFileName))).AbsoluteUri + "#" + topicId);
             }
             catch (Exception e)
             {
                 PHMessageBox.ShowError(e.Message);
             }
+        }
+
+        /// <summary>
+        /// Opens a file or URL with the program the desktop gives it: the shell on Windows,
+        /// xdg-open elsewhere.
+        /// </summary>
+        public static Process Open(string fileOrUrl)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                return Process.Start(fileOrUrl);
+            return Process.Start(new ProcessStartInfo("xdg-open", "\"" + fileOrUrl + "\"") { UseShellExecute = false });
         }
     }
 }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Revit.PrintHarness.HistoricalSelection;
@@ -77,6 +79,32 @@ namespace Revit.PrintHarness.Tests
             Assert.True(LocalizationUtilities.Compare("Sheet {0} of %1 (%s)", "Sheet 2 of 7 (A1)"));
             Assert.False(LocalizationUtilities.Compare(driverIncompatible, "PDF: The print job was cancelled."));
             Assert.False(LocalizationUtilities.Compare("Sheet %d.", "Sheet 2!"));
+        }
+
+        [Fact]
+        public void HelpOpensTheHelpPageAtItsTopicWithXdgOpen()
+        {
+            string folder = TestSupport.NewFolder();
+            string received = Path.Combine(folder, "received");
+            File.WriteAllText(Path.Combine(folder, "xdg-open"), "#!/bin/sh\necho \"$@\" > \"$0.tmp\" && mv \"$0.tmp\" \"" + received + "\"\n");
+            Process.Start("chmod", "+x \"" + Path.Combine(folder, "xdg-open") + "\"").WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            string error = null;
+            Environment.SetEnvironmentVariable("PATH", folder + Path.PathSeparator + path);
+            try
+            {
+                TestSupport.AnswerDialogs(() => { ContextHelp.ShowContextualHelp("HID_BP_SELECT"); return 0; }, box => { error = TestSupport.MessageText(box); TestSupport.Click(box, "OK"); });
+                for (int i = 0; i < 100 && !File.Exists(received); i++)
+                    Thread.Sleep(100);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+
+            Assert.Null(error);
+            Assert.StartsWith("file:///", File.ReadAllText(received));
+            Assert.EndsWith("PrintHarnessHelp.html#HID_BP_SELECT", File.ReadAllText(received).TrimEnd());
         }
     }
 }

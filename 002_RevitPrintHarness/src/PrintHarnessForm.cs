@@ -155,7 +155,7 @@ namespace Revit.PrintHarness
             // if that fails, start the associated process
             try
             {
-                m_logViewProcess = Process.Start(LogFileName);
+                m_logViewProcess = ContextHelp.Open(LogFileName);
             }
             catch (System.Exception)
             {
