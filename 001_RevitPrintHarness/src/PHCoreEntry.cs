@@ -8,7 +8,7 @@ namespace Revit.PrintHarness
     internal class PHCoreEntry
     {
         /// <summary>
-        /// Any exception from printing is caught here, so this path always reports Succeeded.
+        /// An exception from printing ends the command as failed, for an unknown reason.
         /// </summary>
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
@@ -19,6 +19,8 @@ namespace Revit.PrintHarness
             }
             catch (Exception)
             {
+                message = PHUIResources.ExitForUnknowReason;
+                return Result.Failed;
             }
 
             return Result.Succeeded;

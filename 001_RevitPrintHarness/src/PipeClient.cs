@@ -59,18 +59,23 @@ namespace Revit.PrintHarness
         public string SendMessage(ReceiveMessage msg)
         {
             IntPtr pipe = this.ConnectToPipe(PHPipeInfo.PHPipeName);
-            PipeHelper.WriteData(pipe, msg.ToString());
+            try
+            {
+                PipeHelper.WriteData(pipe, msg.ToString());
 
-            string returnMsg = PipeHelper.ReadData(pipe);
-            // A reply equal to EmptyStringGUID stands for "no value", so callers get null instead
-            // of that text.
-            if (PHPipeInfo.EmptyStringGUID == returnMsg)
-                returnMsg = null;
+                string returnMsg = PipeHelper.ReadData(pipe);
+                // A reply equal to EmptyStringGUID stands for "no value", so callers get null
+                // instead of that text.
+                if (PHPipeInfo.EmptyStringGUID == returnMsg)
+                    returnMsg = null;
 
-            PipeHelper.Disconnect(pipe);
-            PipeHelper.CloseClient(pipe);
-
-            return returnMsg;
+                return returnMsg;
+            }
+            finally
+            {
+                PipeHelper.Disconnect(pipe);
+                PipeHelper.CloseClient(pipe);
+            }
         }
 
         public void NotifyMessage(PostMessage msg, bool returnImmediately)
@@ -93,12 +98,17 @@ namespace Revit.PrintHarness
             if (returnImmediately == true)
                 msg = msg + PHPipeInfo.NoWaitMsgBackID;
 
-            PipeHelper.WriteData(pipe, msg);
-            // The reply is always read and then discarded, even when the no-wait marker is sent.
-            PipeHelper.ReadData(pipe);
-
-            PipeHelper.Disconnect(pipe);
-            PipeHelper.CloseClient(pipe);
+            try
+            {
+                PipeHelper.WriteData(pipe, msg);
+                // The reply is always read and then discarded, even when the no-wait marker is sent.
+                PipeHelper.ReadData(pipe);
+            }
+            finally
+            {
+                PipeHelper.Disconnect(pipe);
+                PipeHelper.CloseClient(pipe);
+            }
         }
     }
 }

@@ -74,7 +74,10 @@ namespace Revit.PrintHarness
                 }
             }
             catch (System.Exception)
-            { }
+            {
+                message = PHUIResources.ExitForUnknowReason;
+                retVal = Result.Failed;
+            }
             finally
             {
                 // Only the thread culture is restored. PHUIResources.Culture keeps the registry

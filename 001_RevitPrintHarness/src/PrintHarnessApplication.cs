@@ -115,6 +115,9 @@ namespace Revit.PrintHarness
             }
             catch (Exception)
             {
+                // Without the dialog handling and the binding the controller cannot print, so it
+                // is told to stop.
+                new PipeClient().PostFatalErrorInfor(PHUIResources.FatalError);
             }
 
             return Result.Succeeded;

@@ -90,12 +90,11 @@ namespace Revit.PrintHarness
                 m_pipeClient.PostFatalErrorInfor(PHUIResources.FatalError);
             }
 
+            // Opening a file blocks this thread with possible modal prompts, so a thread-pool timer
+            // polls every 2 seconds to dismiss or report them until opening ends.
+            System.Timers.Timer processErrorPromptTimer = new System.Timers.Timer();
             try
             {
-                // Opening a file blocks this thread with possible modal prompts, so a thread-pool
-                // timer polls every 2 seconds to dismiss or report them; it is not stopped if
-                // opening throws.
-                System.Timers.Timer processErrorPromptTimer = new System.Timers.Timer();
                 processErrorPromptTimer.Interval = 2000;
                 processErrorPromptTimer.Elapsed += new System.Timers.ElapsedEventHandler(ProcessErrorDialogDuringOpenFile);
                 processErrorPromptTimer.Start();
@@ -112,6 +111,10 @@ namespace Revit.PrintHarness
             {
                 string message = string.Format(PHUIResources.FailedToOpenFile, System.Environment.NewLine);
                 m_pipeClient.PostFatalErrorInfor(message);
+            }
+            finally
+            {
+                processErrorPromptTimer.Dispose();
             }
         }
 
@@ -286,15 +289,17 @@ namespace Revit.PrintHarness
             try
             {
                 // Printing runs inside a transaction that is always rolled back, so any change it
-                // makes never reaches the document.
-                Autodesk.Revit.DB.Transaction tran = new Transaction(m_doc, "temp_trans");
-                tran.Start();
+                // makes never reaches the document; disposing it rolls it back when printing throws.
+                using (Autodesk.Revit.DB.Transaction tran = new Transaction(m_doc, "temp_trans"))
+                {
+                    tran.Start();
 
-                m_closeSaveFileDlgTimer.Start();
-                view.Print(false);
-                m_closeSaveFileDlgTimer.Stop();
-                
-                tran.RollBack();
+                    m_closeSaveFileDlgTimer.Start();
+                    view.Print(false);
+                    m_closeSaveFileDlgTimer.Stop();
+
+                    tran.RollBack();
+                }
             }
             catch(System.Exception)
             {

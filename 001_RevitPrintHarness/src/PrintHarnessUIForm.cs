@@ -120,6 +120,7 @@ namespace Revit.PrintHarness
                 PHMessageBox.ShowError(PHUIResources.FatalError);
 
                 this.Close();
+                return;
             }
 
             try

@@ -210,8 +210,9 @@ namespace Revit.PrintHarness
             listBoxOrder.EndUpdate();
             ValidateReorderButtons();
 
-            // This is raised only after the entries are removed and the buttons are updated.
-            if (this.OnViewsDeleted != null)
+            // This is raised only after the entries are removed and the buttons are updated. Deleting
+            // every entry went through DeleteAllItems, which has raised it already.
+            if (this.OnViewsDeleted != null && listBoxOrder.Items.Count != 0)
                 this.OnViewsDeleted(this, System.EventArgs.Empty);
             return;
         }

@@ -83,10 +83,8 @@ namespace Revit.PrintHarness
       // Because Jobid is unique,
       // We should check these status: StoppingPrintJob, PrintJobCompleted, WaitForHandleError, CanceledByPrintJobStatus
       // These status depends on Jobid, if we matched one job, we should continiue to check next status job which is set by us.
-      if ((ItemStatus.PrintJobCompleted == viewMgr.CurrentViewStatus) ||
-          (ItemStatus.StoppingPrintJob == viewMgr.CurrentViewStatus) ||
-          (ItemStatus.WaitForHandleError == viewMgr.CurrentViewStatus) ||
-          (ItemStatus.CanceledByPrintJobStatus == viewMgr.CurrentViewStatus))
+      if ((viewMgr.CurrentViewStatus & (ItemStatus.PrintJobCompleted | ItemStatus.StoppingPrintJob |
+          ItemStatus.WaitForHandleError | ItemStatus.CanceledByPrintJobStatus)) != 0)
       {
         // These states are final or are being handled already, so the spooler is not queried again
         // for them.
@@ -115,7 +113,7 @@ namespace Revit.PrintHarness
         {
           // get job status and use PrintJobStatus enumeration to make conditional statements easier to read
           currentStatus = GetPrintJobStatus(JobItem);
-          if (ItemStatus.CanceledByPrintJobStatus == currentStatus)
+          if ((currentStatus & ItemStatus.CanceledByPrintJobStatus) != 0)
           {
             // canceled by Windows job status, we should cancel this job to yield the spool resource
             PrintUtility.CancelPrintJob(printerName, JobItem.JobId);

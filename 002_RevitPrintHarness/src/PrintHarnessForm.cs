@@ -30,6 +30,7 @@ namespace Revit.PrintHarness
             }
             catch (System.Exception)
             {
+                throw;
             }
         }
 

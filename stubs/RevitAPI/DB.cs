@@ -247,7 +247,7 @@ namespace Autodesk.Revit.DB
     /// <summary>
     /// One transaction at a time is open on a document.
     /// </summary>
-    public class Transaction
+    public class Transaction : IDisposable
     {
         private readonly Document m_document;
 
@@ -268,6 +268,15 @@ namespace Autodesk.Revit.DB
             if (m_document.OpenTransaction != this)
                 throw new InvalidOperationException("The transaction has not been started.");
             m_document.OpenTransaction = null;
+        }
+
+        /// <summary>
+        /// A transaction still open when it is disposed is rolled back.
+        /// </summary>
+        public void Dispose()
+        {
+            if (m_document.OpenTransaction == this)
+                m_document.OpenTransaction = null;
         }
     }
 }
