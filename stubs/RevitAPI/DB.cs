@@ -276,7 +276,7 @@ namespace Autodesk.Revit.DB
         public void Dispose()
         {
             if (m_document.OpenTransaction == this)
-                m_document.OpenTransaction = null;
+                RollBack();
         }
     }
 }
