@@ -181,11 +181,11 @@ namespace Revit.PrintHarness
             {
                 // A dialog id listed in the rule file is answered with the configured result code
                 // instead of being shown.
-                if (m_popDialogRule.ContainsKey(((Autodesk.Revit.UI.Events.DialogBoxShowingEventArgs) e).DialogId))
+                if (m_popDialogRule.ContainsKey(e.DialogId))
                 {
-                    ((Autodesk.Revit.UI.Events.DialogBoxShowingEventArgs) e).OverrideResult(m_popDialogRule[((Autodesk.Revit.UI.Events.DialogBoxShowingEventArgs) e).DialogId]);
+                    e.OverrideResult(m_popDialogRule[e.DialogId]);
                 }
-                else  if (string.IsNullOrEmpty(((Autodesk.Revit.UI.Events.DialogBoxShowingEventArgs) e).DialogId))
+                else  if (string.IsNullOrEmpty(e.DialogId))
                 {
                     string promptText = e.Message;
                     // Task dialogs without an id are closed unless the message starts with the
@@ -197,7 +197,7 @@ namespace Revit.PrintHarness
                         !promptText.StartsWith(m_defaultPrinter) ||
                         !Revit.PrintHarness.PHUtility.LocalizationUtilities.Compare(m_driverIncompatible, promptText))
                     {
-                        ((Autodesk.Revit.UI.Events.DialogBoxShowingEventArgs)e).OverrideResult(8); //set the result as Close.
+                        e.OverrideResult((int)TaskDialogResult.Close);
                     }
                 }
             }

@@ -320,7 +320,7 @@ namespace Revit.PrintHarness
             {
                 Autodesk.Revit.UI.Events.TaskDialogShowingEventArgs taskDialog = args as Autodesk.Revit.UI.Events.TaskDialogShowingEventArgs;
                 
-                if (taskDialog != null && string.IsNullOrEmpty(((Autodesk.Revit.UI.Events.DialogBoxShowingEventArgs)taskDialog).DialogId))
+                if (taskDialog != null && string.IsNullOrEmpty(taskDialog.DialogId))
                 {
                     if(IsPrintSettingErrorDialog(taskDialog.Message))
                     {
@@ -337,7 +337,7 @@ namespace Revit.PrintHarness
                     }
                     return;
                 } 
-                else if (taskDialog != null && ((Autodesk.Revit.UI.Events.DialogBoxShowingEventArgs)taskDialog).DialogId == "TaskDialog_Cannot_Print")
+                else if (taskDialog != null && taskDialog.DialogId == "TaskDialog_Cannot_Print")
                 {
                     Thread processCannotPrintErr = new Thread(HideRibbonDialog);
                     if (processCannotPrintErr == null)

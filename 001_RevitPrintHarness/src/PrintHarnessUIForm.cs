@@ -345,12 +345,10 @@ namespace Revit.PrintHarness
         private void treeViewPH_OnMultiCheckStateChanged(object sender, MultiSelTreeViewCheckEventArgs e)
         {
             this.Cursor = Cursors.WaitCursor;
-            MultiSelTreeViewCheckEventArgs arg = e as MultiSelTreeViewCheckEventArgs;
-
             // Any state other than Checked, including an indeterminate one, removes the leaves
             // from the order list.
-            bool isChecked = (arg.CheckState == TriStateMultiSelTreeView.CheckState.Checked) ? true : false;
-            rViewOrderListPH.UpdateItems(arg.CheckedLeaves, isChecked);
+            bool isChecked = e.CheckState == TriStateMultiSelTreeView.CheckState.Checked;
+            rViewOrderListPH.UpdateItems(e.CheckedLeaves, isChecked);
 
             ValidateButtons();
             this.Cursor = Cursors.Default;
@@ -622,7 +620,7 @@ namespace Revit.PrintHarness
                 // With ModifyString, MeasureText writes the ellipsized text into the string it is
                 // given, so it works on a copy.
                 string compactedName = string.Copy(printer);
-                TextRenderer.MeasureText(compactedName, labelDefaultPrinter.Font, new System.Drawing.Size((int)width, 0),
+                TextRenderer.MeasureText(compactedName, labelDefaultPrinter.Font, new System.Drawing.Size(width, 0),
                     TextFormatFlags.ModifyString | TextFormatFlags.EndEllipsis | TextFormatFlags.PathEllipsis);
                 return compactedName;
             }

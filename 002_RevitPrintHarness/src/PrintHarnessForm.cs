@@ -384,7 +384,7 @@ namespace Revit.PrintHarness
                 // may finish after the last refresh. idx is clamped to 0 for the first view.
                 for (int i = idx; i <= m_viewMgr.CurrentViewIndex; i++)
                 {
-                    ListViewItem listViewItem = form.listViewStatus.Items[i] as ListViewItem;
+                    ListViewItem listViewItem = form.listViewStatus.Items[i];
                     // Row i is assumed to match view index i, in the order added by
                     // InitializePrintJobs, with a name and a status column.
                     if (listViewItem.SubItems.Count != 2)
