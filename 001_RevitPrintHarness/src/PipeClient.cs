@@ -13,8 +13,7 @@ namespace Revit.PrintHarness
         {
             try
             {
-                IntPtr hNamedPipe = PipeHelper.ClientConnect(PHPipeInfo.PHPipeName);
-                return hNamedPipe;
+                return PipeHelper.ClientConnect(pipeName);
             }
             catch (Exception e)
             {
@@ -95,7 +94,7 @@ namespace Revit.PrintHarness
             IntPtr pipe = this.ConnectToPipe(PHPipeInfo.PHPipeName);
 
             // The marker is appended to the end of the whole message, after any text part.
-            if (returnImmediately == true)
+            if (returnImmediately)
                 msg = msg + PHPipeInfo.NoWaitMsgBackID;
 
             try

@@ -49,12 +49,12 @@ namespace Revit.PrintHarness
                     return Result.Failed;
                 }
 
-                bool isStarterRelations = false;
+                bool isStartedByPanel = false;
                 // Exceptions from the parent-process lookup end the command with the
                 // unknown-reason message.
                 try
                 {
-                    isStarterRelations = IsStartedByPanel();
+                    isStartedByPanel = IsStartedByPanel();
                 }
                 catch (System.Exception)
                 {
@@ -62,7 +62,7 @@ namespace Revit.PrintHarness
                     return Result.Failed;
                 }
 
-                if (isStarterRelations)
+                if (isStartedByPanel)
                 {
                     PHCoreEntry phEntry = new PHCoreEntry();
                     retVal = phEntry.Execute(commandData, ref message, elements);
@@ -115,20 +115,20 @@ namespace Revit.PrintHarness
         /// </summary>
         private bool AreComponentsExist()
         {
-            bool systemInitializationSucceeds = false;
+            bool componentsExist = false;
             try
             {
                 Assembly currentAssembly = Assembly.GetExecutingAssembly();
                 string location = new FileInfo(currentAssembly.Location).DirectoryName;
-                string arxPath = location + "\\" + PHAppInfo.ControllerFileName;
+                string controllerPath = location + "\\" + PHAppInfo.ControllerFileName;
 
-                if (File.Exists(arxPath))
-                    systemInitializationSucceeds = true;
+                if (File.Exists(controllerPath))
+                    componentsExist = true;
             }
             catch
             { }
 
-            return systemInitializationSucceeds;
+            return componentsExist;
         }
     }
 }

@@ -151,7 +151,7 @@ namespace Revit.PrintHarness
                 Revit.PrintHarness.PHUtility.PHCloseDialog.HideMessageBox(foundMessageBoxParent);
                 m_pipeClient.PostFatalErrorInfor(PHUIResources.OpenFileWithErrorPrompt);
             }
-            else if (IntPtr.Zero != foundMessageBoxParent && this.isWarningDialog(foundMessageBoxParent))
+            else if (IntPtr.Zero != foundMessageBoxParent && this.IsWarningDialog(foundMessageBoxParent))
             {
                 Revit.PrintHarness.PHUtility.PHCloseDialog.CloseDialogProcess(foundMessageBoxParent);
             }
@@ -448,7 +448,7 @@ namespace Revit.PrintHarness
             return IsWantedErrorDialog(hwnd, m_localization.ErrorDescription);
         }
 
-        private bool isWarningDialog(IntPtr hwnd)
+        private bool IsWarningDialog(IntPtr hwnd)
         {
             return IsWantedErrorDialog(hwnd, m_localization.WarningDescription);
         }

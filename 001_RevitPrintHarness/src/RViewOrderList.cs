@@ -431,25 +431,25 @@ namespace Revit.PrintHarness
         /// <summary>
         /// Builds a print list from the ordered views and saves it to the temporary folder.
         /// </summary>
-        /// <param name="app_UI"></param>
+        /// <param name="uiApp"></param>
         /// <returns></returns>
-        public PHUtility.Storage CreatePHL(Autodesk.Revit.UI.UIApplication app_UI)
+        public PHUtility.Storage CreatePHL(Autodesk.Revit.UI.UIApplication uiApp)
         {
-            var application = app_UI.Application;
+            var application = uiApp.Application;
             var listOfViewInfos = new List<PHUtility.ViewInfo>();
             int viewOrder = 0;
-            var revitSourcePath = app_UI.ActiveUIDocument.Document.PathName;
+            var revitSourcePath = uiApp.ActiveUIDocument.Document.PathName;
             var printPort = 35011;
-            var CurrentProcess = System.Diagnostics.Process.GetCurrentProcess();
-            var MainWindowTitle = CurrentProcess.MainWindowTitle + "";
-            int iBracket = MainWindowTitle.IndexOf(" - [");
+            var currentProcess = System.Diagnostics.Process.GetCurrentProcess();
+            var mainWindowTitle = currentProcess.MainWindowTitle + "";
+            int iBracket = mainWindowTitle.IndexOf(" - [");
             // Product name is the window title before the first " - [", or the whole title with
             // trailing spaces trimmed when that marker is absent. For example, "Foo 1 - [Bar.rvt]"
             // gives "Foo 1".
-            var product = 0 > iBracket ? MainWindowTitle.TrimEnd() : MainWindowTitle.Substring(0, iBracket);
+            var product = 0 > iBracket ? mainWindowTitle.TrimEnd() : mainWindowTitle.Substring(0, iBracket);
             // This holds the full path of the host executable's main module, and that path is what
             // gets passed as the file version argument.
-            var fileVersion = CurrentProcess.MainModule.FileName;
+            var fileVersion = currentProcess.MainModule.FileName;
             // Entries are read in their current list order, so the order set by the user becomes
             // the print order.
             foreach (object item in listBoxOrder.Items)
@@ -466,7 +466,7 @@ namespace Revit.PrintHarness
 
             }
             var printHarnessList = new PHUtility.PrintHarnessList(product, fileVersion,
-                revitSourcePath, app_UI.ActiveUIDocument.Document.ProjectInformation.UniqueId, application.VersionName,
+                revitSourcePath, uiApp.ActiveUIDocument.Document.ProjectInformation.UniqueId, application.VersionName,
                 application.VersionNumber, application.VersionBuild, listOfViewInfos, printPort);
             // The print list is written to the temporary folder before it is returned, so any
             // failure in GetTmpPath or Save reaches the caller and nothing is returned.

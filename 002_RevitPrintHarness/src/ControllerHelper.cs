@@ -105,18 +105,18 @@ namespace Revit.PrintHarness
       ItemStatus currentStatus = ItemStatus.PrintJobCompleted;
       // A job that is missing from the queue counts as completed, because the spooler may remove
       // finished jobs before this poll.
-      List<JOB_INFO_1> JobList = PrintUtility.EnumJobsFromPrinter(printerName);
-      foreach (JOB_INFO_1 JobItem in JobList)
+      List<JOB_INFO_1> jobList = PrintUtility.EnumJobsFromPrinter(printerName);
+      foreach (JOB_INFO_1 jobItem in jobList)
       {
         // the jobid maybe different in case of other printer cancel print job. 
-        if (JobItem.JobId == viewMgr.CurrentViewJobId)
+        if (jobItem.JobId == viewMgr.CurrentViewJobId)
         {
           // get job status and use PrintJobStatus enumeration to make conditional statements easier to read
-          currentStatus = GetPrintJobStatus(JobItem);
+          currentStatus = GetPrintJobStatus(jobItem);
           if ((currentStatus & ItemStatus.CanceledByPrintJobStatus) != 0)
           {
             // canceled by Windows job status, we should cancel this job to yield the spool resource
-            PrintUtility.CancelPrintJob(printerName, JobItem.JobId);
+            PrintUtility.CancelPrintJob(printerName, jobItem.JobId);
           }
           // Job IDs are unique within a printer's queue, so the first match ends the search.
           break;

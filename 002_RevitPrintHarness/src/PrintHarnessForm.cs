@@ -119,12 +119,12 @@ namespace Revit.PrintHarness
 
         private void btnViewLog_Click(object sender, EventArgs e)
         {
-            string LogFileName = m_controller.Logger.FullLogFileName;
+            string logFileName = m_controller.Logger.FullLogFileName;
 
-            if (!File.Exists(LogFileName))
+            if (!File.Exists(logFileName))
             {
                 PHUtility.PHMessageBox.ShowWarning(
-                    string.Format(PHMsgPanelResource.LogFileNotFound, LogFileName));
+                    string.Format(PHMsgPanelResource.LogFileNotFound, logFileName));
                 return;
             }
 
@@ -145,7 +145,7 @@ namespace Revit.PrintHarness
                 regKey.Close();
                 if (File.Exists(strOpen))
                 {
-                    Process.Start(strOpen, "\"" + LogFileName + "\"");
+                    Process.Start(strOpen, "\"" + logFileName + "\"");
                     return;
                 }
             }
@@ -156,12 +156,12 @@ namespace Revit.PrintHarness
             // if that fails, start the associated process
             try
             {
-                m_logViewProcess = ContextHelp.Open(LogFileName);
+                m_logViewProcess = ContextHelp.Open(logFileName);
             }
             catch (System.Exception)
             {
                 PHUtility.PHMessageBox.ShowError(
-                    string.Format(PHMsgPanelResource.StartViewLogProcessError, LogFileName));
+                    string.Format(PHMsgPanelResource.StartViewLogProcessError, logFileName));
             }
         }
 
@@ -211,7 +211,7 @@ namespace Revit.PrintHarness
                 // move.
                 if (columnHeaderName.Width < szText.Width)
                 {
-                    if (strOld != strToolTip || false == toolTipStatus.Active)
+                    if (strOld != strToolTip || !toolTipStatus.Active)
                     {
                         toolTipStatus.Active = true;
                         toolTipStatus.SetToolTip(listViewStatus, strToolTip);
@@ -392,8 +392,8 @@ namespace Revit.PrintHarness
                         return;
                     }
                     ListViewItem.ListViewSubItem subItemStatus = listViewItem.SubItems[1];
-                    bool bII = false;
-                    subItemStatus.Text = m_viewMgr.GetViewStatusMsg(i, out bII);
+                    bool isError;
+                    subItemStatus.Text = m_viewMgr.GetViewStatusMsg(i, out isError);
                     if (i == m_viewMgr.CurrentViewIndex)
                     {
                         Trace.WriteLine(m_viewMgr.CurrentView.m_name + ": " + subItemStatus.Text, LogCategory.Info);
@@ -401,7 +401,7 @@ namespace Revit.PrintHarness
 
                     // Setting UseItemStyleForSubItems to false is needed before a sub-item's own
                     // ForeColor shows.
-                    if (bII)
+                    if (isError)
                     {
                         if (listViewItem.UseItemStyleForSubItems)
                         {
