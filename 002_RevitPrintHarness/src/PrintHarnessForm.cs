@@ -21,17 +21,10 @@ namespace Revit.PrintHarness
 
         public PrintHarnessForm(ViewDataMgr viewMgr, PHController controller)
         {
-            try
-            {
-                InitializeComponent();
-                m_viewMgr = viewMgr;
-                m_controller = controller;
-                InitializePrintJobs();
-            }
-            catch (System.Exception)
-            {
-                throw;
-            }
+            InitializeComponent();
+            m_viewMgr = viewMgr;
+            m_controller = controller;
+            InitializePrintJobs();
         }
 
         public string StatusUIInfo
