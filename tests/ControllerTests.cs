@@ -97,7 +97,7 @@ namespace Revit.PrintHarness.Tests
         }
 
         [Fact]
-        public void DirctoryFilesSizeCountsTheHostsTemporaryFilesOnly()
+        public void DirectoryFilesSizeCountsTheHostsTemporaryFilesOnly()
         {
             string folder = TestSupport.NewFolder();
             File.WriteAllText(Path.Combine(folder, "revittemp_1"), "0123456789");
@@ -106,7 +106,7 @@ namespace Revit.PrintHarness.Tests
             Directory.CreateDirectory(Path.Combine(folder, "sub"));
             File.WriteAllText(Path.Combine(folder, "sub", "revittemp_3"), "0123456789");
 
-            Assert.Equal(15, ControllerHelper.DirctoryFilesSize(folder));
+            Assert.Equal(15, ControllerHelper.DirectoryFilesSize(folder));
         }
     }
 }

@@ -65,7 +65,7 @@ namespace Revit.PrintHarness
 
         public readonly string Sets = "View/Sheet Sets";
         public readonly string Reports = "Reports";
-        public readonly string ScheduleQuantitles = "Schedules/Quantities";
+        public readonly string ScheduleQuantities = "Schedules/Quantities";
         public readonly string WalkThrough = "Walkthroughs";
         public readonly string DetailViews = "Detail Views";
         public readonly string AreaPlans = "Area Plans";
@@ -76,7 +76,7 @@ namespace Revit.PrintHarness
         public readonly string EnergyAnalysis = "Load Reports";
         public readonly string PanelSchedule = "Panel Schedule";
         public readonly string SchedColumns = "Graphical Column Schedules";
-        public readonly string legends = "Legends";
+        public readonly string Legends = "Legends";
         public readonly string DraftingViews = "Drafting Views";
         public readonly string CostReport = "Cost Report";
         public readonly string DrawingSheets = "Drawing Sheets";
@@ -105,7 +105,7 @@ namespace Revit.PrintHarness
             // with the module it is passed with.
             m_allResAreFound &= GetStringFromRevitResource(RevitModule.UI, IDS_VIEW_SHEET_SETS_WSNAME, ref Sets);
             m_allResAreFound &= GetStringFromRevitResource(RevitModule.COMMON, IDS_PRJBROWSER_REPORTS, ref Reports);
-            m_allResAreFound &= GetStringFromRevitResource(RevitModule.ARCH, IDS_PRJBROWSER_SCHEDULES_QUANTITIES, ref ScheduleQuantitles);
+            m_allResAreFound &= GetStringFromRevitResource(RevitModule.ARCH, IDS_PRJBROWSER_SCHEDULES_QUANTITIES, ref ScheduleQuantities);
             m_allResAreFound &= GetStringFromRevitResource(RevitModule.COMMON, IDS_PRJBROWSER_WALKTHROUGH, ref WalkThrough);
             m_allResAreFound &= GetStringFromRevitResource(RevitModule.UI, IDS_PRJBROWSER_DETAILVIEWS, ref DetailViews);
             m_allResAreFound &= GetStringFromRevitResource(RevitModule.UI, IDS_PRJBROWSER_AREAPLANS, ref AreaPlans);
@@ -113,7 +113,7 @@ namespace Revit.PrintHarness
             m_allResAreFound &= GetStringFromRevitResource(RevitModule.UI, IDS_PRJBROWSER_ENERGY_ANALYSIS, ref EnergyAnalysis);
             m_allResAreFound &= GetStringFromRevitResource(RevitModule.UI, IDS_PRJBROWSER_PANEL_SCHEDULE, ref PanelSchedule);
             m_allResAreFound &= GetStringFromRevitResource(RevitModule.UI, IDS_PRJBROWSER_GRAPH_SCHED_COLUMNS, ref SchedColumns);
-            m_allResAreFound &= GetStringFromRevitResource(RevitModule.COMMON, IDS_PRJBROWSER_LEGENDS, ref legends);
+            m_allResAreFound &= GetStringFromRevitResource(RevitModule.COMMON, IDS_PRJBROWSER_LEGENDS, ref Legends);
             m_allResAreFound &= GetStringFromRevitResource(RevitModule.COMMON, IDS_DRAFTINGVIEWS, ref DraftingViews);
             m_allResAreFound &= GetStringFromRevitResource(RevitModule.COMMON, IDS_DBVIEW_FAM_COSTREPORT, ref CostReport);
             m_allResAreFound &= GetStringFromRevitResource(RevitModule.UI, IDS_DRAWING_SHEETS, ref DrawingSheets);
@@ -164,7 +164,7 @@ namespace Revit.PrintHarness
                 case ViewType.ProjectBrowser:
                     return PHUIResources.ViewGroupInternal;
                 case ViewType.Legend:
-                    return legends;
+                    return Legends;
                 case ViewType.LoadsReport:
                     return EnergyAnalysis;
                 case ViewType.PanelSchedule:

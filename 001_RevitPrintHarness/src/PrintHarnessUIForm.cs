@@ -206,14 +206,14 @@ namespace Revit.PrintHarness
         {
             // This runs before base.OnClosing on every close path, including after Print and after
             // Cancel.
-            SaveSelectionInfomation();
+            SaveSelectionInformation();
 
             m_defaultPrinterTimer.Stop();
 
             base.OnClosing(e);
         }
 
-        private void SaveSelectionInfomation()
+        private void SaveSelectionInformation()
         {
             try
             {
@@ -539,7 +539,7 @@ namespace Revit.PrintHarness
                 foreach (RViewNode viewNode in setNode.Nodes)
                 {
                     // Set keys begin with the set's UniqueId, matching what
-                    // SaveSelectionInfomation stores for nodes whose parent Tag is a ViewSheetSet.
+                    // SaveSelectionInformation stores for nodes whose parent Tag is a ViewSheetSet.
                     retrieveNodes.Add((setNode.Tag as ViewSheetSet).UniqueId + "_+_" + viewNode.SelectedView.UniqueId, viewNode);
                 }
             }

@@ -15,7 +15,7 @@ namespace Revit.PrintHarness
     /// Only the top-level files whose names start with "revittemp_" are counted; subfolders are not
     /// searched, and an empty folder gives 0.
     /// </summary>
-    static public long DirctoryFilesSize(string directory)
+    static public long DirectoryFilesSize(string directory)
     {
       long size = 0; // bytes
 
