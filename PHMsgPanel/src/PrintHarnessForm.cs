@@ -310,7 +310,7 @@ namespace Revit.PrintHarness
                 // MeasureText with ModifyString rewrites the string it is given in place, so the
                 // ellipsis is applied to a private copy and the caller's string is left untouched.
                 string entireInfo = string.Copy(info);
-                string tmpInfor = string.Empty;
+                string padding = string.Empty;
 
                 // The status text is padded with spaces so it starts under the list view's left
                 // edge rather than at the status bar's own left edge.
@@ -319,34 +319,34 @@ namespace Revit.PrintHarness
                 StringFormat strFormat = new StringFormat();
                 strFormat.FormatFlags = StringFormatFlags.MeasureTrailingSpaces;
                 int width = 0;
-                int width0 = width;
+                int previousWidth = width;
 
-                // Spaces are added one at a time until their measured width reaches align; width0
-                // keeps the width before the last space.
+                // Spaces are added one at a time until their measured width reaches align;
+                // previousWidth keeps the width before the last space.
                 while (width < align)
                 {
-                    tmpInfor += " ";
-                    width0 = width;
+                    padding += " ";
+                    previousWidth = width;
                     using (Graphics g = statusBarCoreStatus.CreateGraphics())
-                        width = g.MeasureString(tmpInfor, statusBarCoreStatus.Font, 0, strFormat).ToSize().Width;
+                        width = g.MeasureString(padding, statusBarCoreStatus.Font, 0, strFormat).ToSize().Width;
                 }
 
                 // Drops the last space when the shorter padding is nearer the target. With align 9
                 // and space widths 4, 8, 12, this keeps 8 because 9-8=1 is less than 12-9=3.
-                if (align - width0 < width - align && string.Empty != tmpInfor)
+                if (align - previousWidth < width - align && string.Empty != padding)
                 {
-                    tmpInfor = tmpInfor.Substring(0, tmpInfor.Length - 1);
-                    width = width0;
+                    padding = padding.Substring(0, padding.Length - 1);
+                    width = previousWidth;
                 }
 
-                int lText = statusBarCoreStatus.Left + width;
+                int textLeft = statusBarCoreStatus.Left + width;
                 // Room left for the text so that it ends at the list view's right edge.
-                int left = listViewStatus.Right - lText;
+                int textWidth = listViewStatus.Right - textLeft;
 
-                TextRenderer.MeasureText(entireInfo, statusBarCoreStatus.Font, new Size(left, 0),
+                TextRenderer.MeasureText(entireInfo, statusBarCoreStatus.Font, new Size(textWidth, 0),
                     TextFormatFlags.EndEllipsis | TextFormatFlags.ModifyString | TextFormatFlags.PathEllipsis);
 
-                return tmpInfor + entireInfo;
+                return padding + entireInfo;
             }
             catch (System.Exception)
             {

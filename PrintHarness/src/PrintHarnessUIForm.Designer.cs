@@ -96,7 +96,7 @@ namespace Revit.PrintHarness
             // 
             resources.ApplyResources(this.treeViewPH, "treeViewPH");
             this.treeViewPH.Name = "treeViewPH";
-            this.treeViewPH.OnMultiCheckStateChanged += new TriStateMultiSelTreeView.MultiCheckStateChangedEventHander(this.treeViewPH_OnMultiCheckStateChanged);
+            this.treeViewPH.OnMultiCheckStateChanged += new TriStateMultiSelTreeView.MultiCheckStateChangedEventHandler(this.treeViewPH_OnMultiCheckStateChanged);
             // 
             // btnResetSelection
             // 

@@ -14,5 +14,5 @@ namespace Revit.PrintHarness.TriStateMultiSelTreeView
         Checked = 2,
     }
 
-    public delegate void MultiCheckStateChangedEventHander(object sender, MultiSelTreeViewCheckEventArgs e);
+    public delegate void MultiCheckStateChangedEventHandler(object sender, MultiSelTreeViewCheckEventArgs e);
 }

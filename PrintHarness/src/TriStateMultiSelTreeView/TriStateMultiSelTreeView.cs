@@ -17,7 +17,7 @@ namespace Revit.PrintHarness.TriStateMultiSelTreeView
             get { return m_selectedNodes; }
         }
 
-        public event MultiCheckStateChangedEventHander OnMultiCheckStateChanged;
+        public event MultiCheckStateChangedEventHandler OnMultiCheckStateChanged;
 
         #endregion
 
