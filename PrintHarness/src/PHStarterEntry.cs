@@ -30,8 +30,8 @@ namespace Revit.PrintHarness
 
                 // The dialog does not start while a controller process or another instance of this
                 // UI is running.
-                Process[] PHControlProcs = Process.GetProcessesByName(PHAppInfo.ControllerName);
-                if (PHControlProcs.Length != 0 || PHUIInstance.IsAlreadyRunning())
+                Process[] controllerProcesses = Process.GetProcessesByName(PHAppInfo.ControllerName);
+                if (controllerProcesses.Length != 0 || PHUIInstance.IsAlreadyRunning())
                 {
                     message = PHUIResources.CheckProcessAlone;
                     return Result.Failed;
